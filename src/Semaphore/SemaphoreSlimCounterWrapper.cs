@@ -20,6 +20,21 @@ public class SemaphoreSlimCounterWrapper : IDisposable
 
     public string Key { get; }
 
+    public async Task WaitAsync(CancellationToken ct)
+    {
+        Interlocked.Increment(ref _usedCount);
+        try
+        {
+            await _semaphore.WaitAsync(ct)
+                            .ConfigureAwait(false);
+        }
+        catch
+        {
+            Interlocked.Decrement(ref _usedCount);
+            throw;
+        }
+    }
+
     public void Dispose()
     {
         try

@@ -16,6 +16,6 @@ public static class Uuid7
 
     public static Guid NewGuid(DateTimeOffset dt)
     {
-        return FastGuid.NewPostgreSqlGuid(dt.DateTime);
+        return FastGuid.NewPostgreSqlGuid(dt.UtcDateTime);
     }
 }

@@ -12,8 +12,9 @@ internal sealed class EmbeddedConfigurationProvider(JsonConfigurationSource sour
 {
     public void Remove(IEnumerable<string> paths)
     {
-        Data = Data.Where(u => !paths.Contains(u.Key))
+        Data = Data.Where(u => !paths.Contains(u.Key, StringComparer.OrdinalIgnoreCase))
                    .ToDictionary(k => k.Key,
-                                 v => v.Value);
+                                 v => v.Value,
+                                 StringComparer.OrdinalIgnoreCase);
     }
 }
