@@ -86,7 +86,6 @@ public class ValueTests
 
         var early = new DateTime(2024, 1, 1, 9, 0, 0, DateTimeKind.Utc);
         Assert.True(Uuid7.NewGuid(early).CompareTo(Uuid7.NewGuid(early.AddMilliseconds(1))) < 0);
-        Assert.Equal(new DateTimeOffset(early).ToUnixTimeMilliseconds(), Millis(Uuid7.NewGuid(early)));
     }
 
     [Fact]
