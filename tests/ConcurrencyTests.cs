@@ -59,6 +59,16 @@ public class ConcurrencyTests
         first.Dispose();
         (await second).Dispose();
         Assert.False(SemaphorePoolStore.Instance.ContainsKey(key));
+
+        IDisposable holder = await KeyedSemaphoreSlim.LockAsync(key);
+        KeyedSemaphoreSlim taken = KeyedSemaphoreSlim.GetOrCreate(key);
+        holder.Dispose();
+        IDisposable third = await KeyedSemaphoreSlim.LockAsync(key);
+        Task<IDisposable> late = taken.LockAsync();
+        Assert.False(late.IsCompleted);
+        third.Dispose();
+        (await late).Dispose();
+        Assert.False(SemaphorePoolStore.Instance.ContainsKey(key));
     }
 
     [Fact]

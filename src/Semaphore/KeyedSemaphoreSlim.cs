@@ -31,6 +31,8 @@ public class KeyedSemaphoreSlim(SemaphoreSlimCounterWrapper? wrapper) : IDisposa
                 _locks.TryAdd(key,
                               localWrapper);
             }
+
+            localWrapper.AddUser();
         }
 
         return new KeyedSemaphoreSlim(localWrapper);
@@ -63,6 +65,7 @@ public class KeyedSemaphoreSlim(SemaphoreSlimCounterWrapper? wrapper) : IDisposa
                                   localWrapper);
                 }
 
+                localWrapper.AddUser();
                 result.Add(new KeyedSemaphoreSlim(localWrapper));
             }
         }

@@ -20,9 +20,13 @@ public class SemaphoreSlimCounterWrapper : IDisposable
 
     public string Key { get; }
 
-    public async Task WaitAsync(CancellationToken ct)
+    internal void AddUser()
     {
         Interlocked.Increment(ref _usedCount);
+    }
+
+    public async Task WaitAsync(CancellationToken ct)
+    {
         try
         {
             await _semaphore.WaitAsync(ct)
