@@ -6,15 +6,15 @@ public static class EnumExtensions
 {
     public static string GetDescription<T>(this T source)
     {
-        DescriptionAttribute[]? fi =
+        DescriptionAttribute[]? attributes =
             source!.GetType()
                   .GetField(source.ToString() ?? string.Empty)
                   ?.GetCustomAttributes(typeof(DescriptionAttribute),
                                         false) as DescriptionAttribute[];
 
-        if (fi is { Length: > 0 })
+        if (attributes is { Length: > 0 })
         {
-            return fi[0]
+            return attributes[0]
                .Description;
         }
 
